@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class UIButtonScript : MonoBehaviour
+{
+    public void BackToMenu()
+    {
+        GameObject.FindGameObjectWithTag("GameController").GetComponent<LevelManager>().BackToMenu();
+    }
+}
