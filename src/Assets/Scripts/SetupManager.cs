@@ -292,7 +292,7 @@ public class SetupManager : MonoBehaviour
         return buttons;
     }
 
-    public void UpdateLevels(bool resetProgress)
+    public void UpdateLevels(bool resetProgress = false)
     {
         if (resetProgress)
         {
