@@ -33,12 +33,11 @@ public static class Program
     public static bool Do(string line)
     {
         string[] words = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
-        if (words.Length == 0 || !commands.TryGetValue(words[0], out int count) || words.Length != count + 1
-            || !words.Skip(1).All(w => float.TryParse(w, NumberStyles.Float, CultureInfo.InvariantCulture, out float _)))
+        float[] n = words.Skip(1).Select(w => float.TryParse(w, NumberStyles.Float, CultureInfo.InvariantCulture, out float f) ? f : float.NaN).ToArray();
+        if (words.Length == 0 || !commands.TryGetValue(words[0], out int count) || n.Length != count || n.Any(float.IsNaN))
         {
             return false;
         }
-        float[] n = words.Skip(1).Select(w => float.Parse(w, CultureInfo.InvariantCulture)).ToArray();
         GameObject controller = GameObject.FindGameObjectWithTag("GameController");
         try
         {
