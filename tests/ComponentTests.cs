@@ -48,6 +48,9 @@ public class ComponentTests : Play
                 overworldBox.SetItems(0);
             }
             Program.Frames(1);
+            int layer = box.layer;
+            Program.Frames(Time.deltaTime);
+            Assert.Equal(opened ? new[] { 9, 9 } : new[] { 0, 0 }, new[] { layer, box.layer });
             Program.Do("right");
             Assert.Equal(opened ? "11" : "9:P...G", Scene);
         }

@@ -16,6 +16,9 @@ public class LevelTests : Play
         Program.Frames(0.8f);
         Assert.All(one, b => Assert.NotEqual(RigidbodyConstraints.FreezeAll, b.constraints));
         Assert.All(two.GetComponentsInChildren<Rigidbody>(), b => Assert.Equal(RigidbodyConstraints.FreezeAll, b.constraints));
+        Rigidbody extra = new GameObject("Extra").AddComponent<Rigidbody>();
+        Object.FindObjectOfType<WorldManager>().SetBodies(one, two.GetComponentsInChildren<Rigidbody>().Append(extra).ToArray());
+        Assert.Equal(RigidbodyConstraints.FreezeAll, extra.constraints);
     }
 
     [Fact]

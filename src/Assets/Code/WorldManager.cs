@@ -73,7 +73,7 @@ public class WorldManager : MonoBehaviour
             bodies[1, i] = bodiesTwo[i];
         }
 
-        for(int i = 0; i < bodiesOne.Length; i++)
+        for(int i = 0; i < max; i++)
         {
             if(bodies[0, i] != null)
             {

@@ -85,7 +85,7 @@ public class OverworldBox : MonoBehaviour
                     gameObject.layer = 9;
                     canEnter = true;
                 }
-                else
+                else if (p.Dead() || p.IsMoving())
                 {
                     gameObject.layer = LayerMask.NameToLayer("Default");
                     canEnter = false;
