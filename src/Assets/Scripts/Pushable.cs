@@ -152,19 +152,19 @@ public class Pushable : MonoBehaviour
         body.constraints = RigidbodyConstraints.FreezeAll;
         pushed = true;
 
-        Vector3 endPostion = transform.position + new Vector3(x, 0, z);
+        Vector3 endPosition = transform.position + new Vector3(x, 0, z);
 
-        float distance = Vector3.Distance(transform.position, endPostion);
+        float distance = Vector3.Distance(transform.position, endPosition);
         float distanceMoved = 0f;
 
         while (distanceMoved < distance)
         {
-            transform.position = Vector3.MoveTowards(transform.position, endPostion, Time.deltaTime * 1 / moveSec);
-            distanceMoved += Time.deltaTime * 1 / moveSec;
+            transform.position = Vector3.MoveTowards(transform.position, endPosition, Time.deltaTime / moveSec);
+            distanceMoved += Time.deltaTime / moveSec;
             yield return new WaitForEndOfFrame();
         }
 
-        transform.position = endPostion;
+        transform.position = endPosition;
         Invoke("UnFreeze", 0.1f);
     }
 
