@@ -34,7 +34,7 @@ public class WorldManager : MonoBehaviour
                         {
                             if(body.velocity.y > -0.2f)
                             {
-                                body.GetComponent<Rigidbody>().velocity = Vector3.zero;
+                                body.velocity = Vector3.zero;
                                 var pos = body.transform.position;
                                 if(pos.x < 0) pos.x -= 0.5f;
                                 else pos.x += 0.5f;
@@ -131,7 +131,6 @@ public class WorldManager : MonoBehaviour
 
         if(die) 
         {
-            player = playerBody.GetComponent<Player>();
             player.Die();
         }
 
