@@ -38,8 +38,7 @@ public class LevelManager : MonoBehaviour
     {
         if(lvlIndex != string.Empty)
         {
-            GameObject temp = Instantiate(UI, transform.position, transform.rotation);
-            CompleteUI = temp.transform.Find("Completed Level UI").gameObject;
+            CompleteUI = Instantiate(UI, transform.position, transform.rotation).transform.Find("Completed Level UI").gameObject;
         }
     }
 

@@ -168,8 +168,7 @@ public class MenuManager : MonoBehaviour
 
     private void MoveWorldsInstant(int worldIndex)
     {
-        Vector3 temp = Vector3.zero - worldPositions[curWorldTransIndex];
-        worlds.transform.position = temp;
+        worlds.transform.position = Vector3.zero - worldPositions[curWorldTransIndex];
 
         if (curWorldTransIndex == 1)
         {
