@@ -43,7 +43,7 @@ public class OverworldBox : MonoBehaviour
                     Destroy(player.GetComponent<Player>());
                     GetComponent<Rigidbody>().constraints = RigidbodyConstraints.FreezePositionX | RigidbodyConstraints.FreezePositionZ | RigidbodyConstraints.FreezeRotation;
                     canEnter = false;
-                    CompletedLevel();
+                    EnterLevel();
                 }
             }
         }
@@ -67,7 +67,7 @@ public class OverworldBox : MonoBehaviour
         }
     }
 
-    private void CompletedLevel()
+    private void EnterLevel()
     {
         FindObjectOfType<LevelManager>().StartLevel(levelName);
     }
